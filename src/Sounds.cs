@@ -315,9 +315,9 @@ public class Sounds : MonoBehaviour
 		playSound (doublesquare);
 	}
 
-	public void playStop(bool hard = false)
+	public void playStop(bool upgraded = false)
 	{
-		if (hard) {
+		if (upgraded) {
 			playSound (stop1);
 		} else {
 			playSound (stop2);
