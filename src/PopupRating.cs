@@ -82,6 +82,14 @@ public class PopupRating : MonoBehaviour {
         rating.remindLater();
     }
 
+    /// <summary>
+    /// No: the popup slides away and the rating is turned off.
+    /// </summary>
+    public void runActionCancel() {
+        close();
+        rating.turnOff();
+    }
+
     public void updateColors() {
         box.GetComponent<Image>().color = Colors.Instance.shade(4);
         cancelBtn.GetComponent<Image>().color = Colors.Instance.shade(3);

@@ -240,5 +240,9 @@ public class Settings : MonoBehaviour {
 
 	public void tutorial() {
 		transform.SetParent(null);
+		// The tutorial plays again on a new board once the play button is pressed.
+		Singleton<User>.Instance.doneTutorial = false;
+		Singleton<GameData>.Instance.deleteSavedGame();
+		board.hud.playAgain(0);
 	}
 }

@@ -98,6 +98,7 @@ public class Tutorial : Singleton<Tutorial>
         
         // desactivate tutorial
         board.overlay.gameObject.SetActive(false);
+        on = false;
     }
 
     /// <summary>

@@ -61,6 +61,10 @@ public class GameObject : Object {
 		EngineHost.objects.Add(this);
 	}
 
+	public GameObject gameObject {
+		get { return this; }
+	}
+
 	public bool activeSelf {
 		get { return active; }
 	}
