@@ -84,10 +84,11 @@ public class HUD : MonoBehaviour {
 
 	/// <summary>
 	/// Closes the game-over screen and sets up a new game (mode 2: without the tutorial), ready
-	/// for the play button.
+	/// for the play button; a game saved before is dropped.
 	/// </summary>
 	public void playAgain(int mode = 2) {
 		gameOverView.transform.SetParent(null);
+		Singleton<GameData>.Instance.deleteSavedGame();
 		board.initialize(mode);
 		playBtn.show(false);
 	}
@@ -97,7 +98,6 @@ public class HUD : MonoBehaviour {
 	/// </summary>
 	public void restart() {
 		popup.open(LanguageManager.Instance.GetTextValue("Restart_ok"), () => {
-			Singleton<GameData>.Instance.deleteSavedGame();
 			playAgain();
 			playBtn.animateShrink();
 		}, transform);

@@ -242,7 +242,6 @@ public class Settings : MonoBehaviour {
 		transform.SetParent(null);
 		// The tutorial plays again on a new board once the play button is pressed.
 		Singleton<User>.Instance.doneTutorial = false;
-		Singleton<GameData>.Instance.deleteSavedGame();
 		board.hud.playAgain(0);
 	}
 }

@@ -1,0 +1,36 @@
+using UnityEngine;
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+
+/// <summary>
+/// The host: builds the scene, runs it at 60 frames a second and carries out the commands typed
+/// on standard input until quit or the end of input.
+/// </summary>
+public static class Program {
+	public static void Main() {
+		BlockingCollection<string> lines = new BlockingCollection<string>();
+		Thread reader = new Thread(() => {
+			string line;
+			while((line = Console.ReadLine()) != null) {
+				lines.Add(line);
+			}
+			lines.CompleteAdding();
+		});
+		reader.IsBackground = true;
+		reader.Start();
+
+		Console.WriteLine("Commands: " + Player.help);
+		Scene.build();
+		Player player = new Player { paced = true };
+		while(!EngineHost.quitRequested && !lines.IsCompleted) {
+			if(lines.TryTake(out string line)) {
+				Console.WriteLine("> " + line);
+				player.run(line);
+			} else {
+				player.frame();
+			}
+		}
+		EngineHost.quit();
+	}
+}
