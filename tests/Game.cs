@@ -13,6 +13,7 @@ using Xunit;
 public class Game : IDisposable {
 	public Scene scene;
 	public readonly string dataPath;
+	public bool keepData;
 	private readonly StringWriter output = new StringWriter();
 	private readonly TextWriter console = Console.Out;
 	private readonly Player player = new Player();
@@ -71,7 +72,7 @@ public class Game : IDisposable {
 	}
 
 	/// <summary>
-	/// Lets the falling block land where it is; false when none came.
+	/// Lets the falling block land where it is.
 	/// </summary>
 	public void land() {
 		Block block = data.currentBlock;
@@ -80,9 +81,34 @@ public class Game : IDisposable {
 		}
 	}
 
+	/// <summary>
+	/// Fills the falling block's column with unequal shades up to the top, and lets it land there.
+	/// </summary>
+	public void endGame() {
+		run("wait 1");
+		int column = data.currentBlock.data.column;
+		for(int row = data.stack.column(column).Count; row < 11; row++) {
+			scene.board.addBlock(row, column, 1 + row % 2);
+		}
+		land();
+		run("wait 0.5");
+	}
+
+	/// <summary>
+	/// Waits for a line that another thread prints.
+	/// </summary>
+	public bool eventually(string line) {
+		for(int i = 0; i < 100 && !printed.Contains(line); i++) {
+			System.Threading.Thread.Sleep(20);
+		}
+		return printed.Contains(line);
+	}
+
 	public void Dispose() {
 		Console.SetOut(console);
 		Assert.Empty(EngineHost.errors);
-		Directory.Delete(dataPath, true);
+		if(!keepData) {
+			Directory.Delete(dataPath, true);
+		}
 	}
 }

@@ -82,14 +82,85 @@ public class JobTests {
 			game.land();
 			Assert.Equal(2, game.data.pointLevel);
 			Assert.Equal(30 / 1.1f, game.data.currentPace, 3);
-			game.run("wait 1");
 
-			int column = game.data.currentBlock.data.column;
-			for(int row = game.data.stack.column(column).Count; row < 11; row++) {
-				game.scene.board.addBlock(row, column, 1 + row % 2);
-			}
-			game.land();
-			Assert.Contains("[headline] Game over", game.run("wait 0.5", "show"));
+			game.endGame();
+			Assert.Contains("[headline] Game over", game.run("show"));
+		}
+	}
+
+	[Fact]
+	public void pauseSavesTheGameAndThePlayButtonCountsDownAndResumes() {
+		using(Game game = new Game().playing()) {
+			string printed = game.run("click pause", "show");
+			Assert.True(game.scene.board.isPaused);
+			Assert.Contains("Game saved", printed);
+			Assert.Contains("[play label] Play", printed);
+			float y = game.data.currentBlock.transform.position.y;
+			game.run("wait 1", "click play", "wait 1");
+			Assert.True(game.scene.hud.countingdown);
+			Assert.Equal(y, game.data.currentBlock.transform.position.y);
+			game.run("wait 3");
+			Assert.False(game.scene.board.isPaused);
+			Assert.True(game.data.currentBlock.transform.position.y < y);
+		}
+	}
+
+	[Fact]
+	public void aSavedGameComesBackWithItsStackScoreLevelAndColoursAndPlaysOn() {
+		Game first = new Game().playing();
+		first.land();
+		first.scene.board.addBlock(1, first.data.stack.stack.FindIndex(c => c.Count == 1), 4);
+		first.data.score = 123;
+		first.data.pointLevel = 2;
+		first.run("wait 0.5", "click pause");
+		string stack = string.Join("|", first.data.stack.stack.Select(c => string.Join(",", c.Select(b => b.data.code))));
+		int set = first.data.shadesSet;
+		EngineHost.quit();
+		first.keepData = true;
+		first.Dispose();
+		using(Game second = new Game(dataPath: first.dataPath)) {
+			second.run("wait 0.1");
+			Assert.True(second.data.resumedGame);
+			Assert.Equal(stack, string.Join("|", second.data.stack.stack.Select(c => string.Join(",", c.Select(b => b.data.code)))));
+			Assert.Equal(set, Singleton<Colors>.Instance.currentSet);
+			string printed = second.run("click play", "wait 1", "show");
+			Assert.Contains("[score] 123", printed);
+			Assert.Contains("[level] Level 2", printed);
+			Assert.NotNull(second.data.currentBlock);
+			Assert.False(System.IO.File.Exists(System.IO.Path.Combine(second.dataPath, "savedGame.bin")));
+		}
+	}
+
+	[Fact]
+	public void gameOverShowsScoreAndBestAndSharesThenPlaysAgain() {
+		using(Game game = new Game().playing()) {
+			game.run("click leaderboards");
+			game.endGame();
+			Assert.Contains("Sound: gameOverHighscore", game.printed);
+			string printed = game.run("show");
+			Assert.Contains("[finalScore] 5", printed);
+			Assert.Contains("[finalBest] Your best: 5", printed);
+			printed = game.run("click share");
+			Assert.Contains("Android: startActivity android.content.Intent | setAction android.intent.action.SEND | setType text/plain", printed);
+			Assert.Contains("putExtra android.intent.extra.TEXT = I scored 5 points", printed);
+			Assert.Contains("achievement YOUR_ACHIEVEMENT_SHARE_SCORE_ID", printed);
+			printed = game.run("click playAgain", "show");
+			Assert.DoesNotContain("Game over", printed);
+			Assert.Contains("[play label] Play", printed);
+			Assert.Contains("[score] 0", printed);
+		}
+	}
+
+	[Fact]
+	public void highScoresAreKeptPerDifficultyAndColumnsShownAndReported() {
+		using(Game game = new Game()) {
+			PlayerPrefs.SetInt("User_columnsNumber", 3);
+			game.playing().run("click leaderboards");
+			game.endGame();
+			Assert.Equal(5, EncryptedPlayerPrefs.GetSecureInt("User_highscore_3"));
+			Assert.Equal(0, EncryptedPlayerPrefs.GetSecureInt("User_highscore"));
+			Assert.Contains("[best] Your best: 5", game.run("show"));
+			Assert.True(game.eventually("score 5 reported to YOUR_LEADERBOARD_MEDIUM_3_ID"));
 		}
 	}
 }
