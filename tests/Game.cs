@@ -95,13 +95,14 @@ public class Game : IDisposable {
 	}
 
 	/// <summary>
-	/// Waits for a line that another thread prints.
+	/// Runs frames until what another thread does shows, for two seconds at most.
 	/// </summary>
-	public bool eventually(string line) {
-		for(int i = 0; i < 100 && !printed.Contains(line); i++) {
+	public bool eventually(Func<bool> condition) {
+		for(int i = 0; i < 100 && !condition(); i++) {
 			System.Threading.Thread.Sleep(20);
+			run("wait 0.02");
 		}
-		return printed.Contains(line);
+		return condition();
 	}
 
 	public void Dispose() {

@@ -160,7 +160,136 @@ public class JobTests {
 			Assert.Equal(5, EncryptedPlayerPrefs.GetSecureInt("User_highscore_3"));
 			Assert.Equal(0, EncryptedPlayerPrefs.GetSecureInt("User_highscore"));
 			Assert.Contains("[best] Your best: 5", game.run("show"));
-			Assert.True(game.eventually("score 5 reported to YOUR_LEADERBOARD_MEDIUM_3_ID"));
+			Assert.True(game.eventually(() => game.printed.Contains("score 5 reported to YOUR_LEADERBOARD_MEDIUM_3_ID")));
+		}
+	}
+
+	[Fact]
+	public void settingsToggleSoundsAndMusicRebuildTheBoardReplayTheTutorialAndOpenAchievements() {
+		using(Game game = new Game()) {
+			PlayerPrefsX.SetBool("User_doneTutorial2", true);
+			string printed = game.run("wait 0.1", "click settings", "show");
+			Assert.Contains("[soundsCaption] Sounds", printed);
+			game.run("click sounds");
+			Assert.True(Singleton<User>.Instance.soundsOff);
+			Assert.Contains("Sound: stops ambience", game.run("click music"));
+			Assert.True(Singleton<User>.Instance.musicOff);
+			game.run("click columns5");
+			Assert.Equal(5, game.data.columns);
+			Assert.Equal(5, PlayerPrefs.GetInt("User_columnsNumber"));
+			Assert.Contains("shows the achievements", game.run("click googlePlay"));
+			printed = game.run("click tutorial", "show");
+			Assert.DoesNotContain("[soundsCaption]", printed);
+			Assert.True(Singleton<Tutorial>.Instance.on);
+			Assert.Contains("[title] Blocks fall one at a time", game.run("click play", "wait 1", "show"));
+		}
+	}
+
+	[Fact]
+	public void restartIsAskedFirstThenStartsANewGame() {
+		using(Game game = new Game().playing()) {
+			game.land();
+			Assert.Contains("[message] Restart the game?", game.run("click restart", "show"));
+			Assert.DoesNotContain("[message]", game.run("click cancel", "wait 0.5", "show"));
+			Assert.Equal(5, game.data.score);
+			game.run("click restart", "click ok", "wait 1");
+			Assert.Equal(0, game.data.score);
+			Assert.True(game.data.stack.isEmpty());
+			Assert.NotNull(game.data.currentBlock);
+		}
+	}
+
+	[Fact]
+	public void theRatingPromptComesAfterFiveGameOversAndRateOpensTheStore() {
+		using(Game game = new Game().playing()) {
+			for(int i = 1; i < 5; i++) {
+				game.endGame();
+				Assert.DoesNotContain("[message] Enjoying", game.run("show"));
+				game.run("click playAgain", "click play", "wait 1");
+			}
+			game.endGame();
+			Assert.Contains("[message] Enjoying the game?", game.run("show"));
+			Assert.Contains("Device: opens http://play.google.com/store/apps/details?id=", game.run("click rate"));
+		}
+	}
+
+	[Fact]
+	public void adsShowTheServersBannerShiftingTheScreenAndAnInterstitialAfterALevelUpThenPause() {
+		using(Game game = new Game("0, 1").playing()) {
+			Assert.True(game.eventually(() => Singleton<User>.Instance.adsInterval == 0));
+			Assert.Contains("Heyzap: banner at the bottom", game.printed);
+			Assert.Equal(150f / 1920 * 10, Board.bottomSpacing, 3);
+			Assert.Equal(150, game.scene.hud.transform.position.y);
+			System.Threading.Thread.Sleep(1100);
+			game.data.score = 95;
+			game.land();
+			Assert.Contains("Heyzap: interstitial shown", game.run("wait 2"));
+			Assert.True(game.scene.board.isPaused);
+		}
+	}
+
+	[Fact]
+	public void leaderboardsSignInAndShowTheBoardOfTheCurrentDifficultyAndColumns() {
+		using(Game game = new Game()) {
+			string printed = game.run("wait 0.1", "click leaderboards");
+			Assert.Contains("Google Play Games: sign-in succeeded", printed);
+			Assert.Contains("Google Play Games: shows the leaderboard YOUR_LEADERBOARD_MEDIUM_4_ID", printed);
+			Assert.Contains("Google Play Games: shows the achievements", game.run("click settings", "click googlePlay"));
+		}
+	}
+
+	[Fact]
+	public void infoOpensWithThePurchaseCheckedAndCloses() {
+		using(Game game = new Game()) {
+			string printed = game.run("wait 0.1", "click info", "show");
+			Assert.Contains("Billing: premium not purchased", printed);
+			Assert.Contains("[about]", printed);
+			Assert.False(User.premium);
+			Assert.DoesNotContain("[about]", game.run("click infoClose", "show"));
+		}
+	}
+
+	[Fact]
+	public void backAndMenuKeysCloseTheTopScreenPauseResumePlayAgainAndQuit() {
+		using(Game game = new Game().playing()) {
+			game.run("click settings", "click restart", "key escape", "wait 0.5");
+			Assert.True(game.scene.settings.transform.parent != null);
+			Assert.True(game.scene.popup.transform.parent == null);
+			game.run("key escape", "key menu");
+			Assert.True(game.scene.settings.transform.parent == null);
+			Assert.True(game.scene.board.isPaused);
+			game.run("key escape", "wait 4");
+			Assert.False(game.scene.board.isPaused);
+			game.endGame();
+			game.run("key escape");
+			Assert.True(game.scene.gameOver.transform.parent == null);
+			Assert.False(EngineHost.quitRequested);
+			Assert.Contains("Device: the application quits", game.run("key escape"));
+			Assert.True(EngineHost.quitRequested);
+		}
+	}
+
+	[Fact]
+	public void everyScreenTakesTheSetsColoursAndEffectsAreMutedWhenSoundsAreOff() {
+		using(Game game = new Game()) {
+			PlayerPrefsX.SetBool("User_soundsOff", true);
+			game.playing();
+			Color shade = Singleton<Colors>.Instance.shade(0);
+			Assert.Equal(Singleton<Colors>.Instance.currentSet, game.data.shadesSet);
+			Assert.Equal(shade, game.scene.bottomPanel.highscoreLabel.color);
+			Assert.Equal(shade, game.scene.bottomPanel.restartLabel.color);
+			Assert.Equal(Singleton<Colors>.Instance.shade(4), game.scene.popup.box.GetComponent<UnityEngine.UI.Image>().color);
+			Assert.Equal(Singleton<Colors>.Instance.shade(game.data.currentBlock.data.code), game.data.currentBlock.GetComponent<Renderer>().material.color);
+			game.land();
+			Assert.DoesNotContain("Sound: ", game.printed.Replace("Sound: plays ambience (loop)", ""));
+		}
+	}
+
+	[Fact]
+	public void sampleInfoDrawsThroughTheEngine() {
+		using(Game game = new Game()) {
+			new GameObject("Sample").AddComponent<SampleInfo>();
+			game.run("wait 0.1");
 		}
 	}
 }
