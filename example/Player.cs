@@ -117,7 +117,7 @@ public class Player {
 
 	private void key(string name, float seconds) {
 		if(!Enum.TryParse(name, true, out KeyCode code) && !Enum.TryParse(name + "Arrow", true, out code)) {
-			Console.WriteLine("Unknown key: " + name + " (Escape, Menu, Left, Right, Down, Up)");
+			Console.WriteLine("Unknown key: " + name + " (Escape, Menu, Left, Right, Down)");
 			return;
 		}
 		Input.keysHeld.Add(code);

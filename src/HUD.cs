@@ -123,7 +123,7 @@ public class HUD : MonoBehaviour {
 		countdownLabel.text = string.Empty;
 		countingdown = false;
 		board.resume();
-		pauseIconButton.gameObject.SetActive(true);
+		pauseIconButton.gameObject.SetActive(!Singleton<Tutorial>.Instance.on);
 	}
 
 	public void updateColors() {

@@ -44,9 +44,9 @@ public class Canvas : Behaviour {
 	}
 }
 
-public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+public enum TouchPhase { Began, Moved, Stationary, Ended }
 
-public enum KeyCode { None, Escape, Menu, LeftArrow, RightArrow, UpArrow, DownArrow }
+public enum KeyCode { None, Escape, Menu, LeftArrow, RightArrow, DownArrow }
 
 public struct Touch {
 	public Vector2 position;
@@ -162,24 +162,12 @@ public static class PlayerPrefs {
 		prefs[key] = value.ToString();
 	}
 
-	public static float GetFloat(string key, float defaultValue = 0) {
-		return prefs.TryGetValue(key, out string value) && float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float result) ? result : defaultValue;
-	}
-
-	public static void SetFloat(string key, float value) {
-		prefs[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-	}
-
 	public static string GetString(string key, string defaultValue = "") {
 		return prefs.TryGetValue(key, out string value) ? value : defaultValue;
 	}
 
 	public static void SetString(string key, string value) {
 		prefs[key] = value;
-	}
-
-	public static bool HasKey(string key) {
-		return prefs.ContainsKey(key);
 	}
 
 	public static void DeleteKey(string key) {

@@ -30,10 +30,6 @@ public struct Vector2 {
 	public static bool operator !=(Vector2 a, Vector2 b) {
 		return !(a == b);
 	}
-
-	public override string ToString() {
-		return "(" + x.ToString("0.00") + ", " + y.ToString("0.00") + ")";
-	}
 }
 
 public struct Vector3 {
@@ -53,10 +49,6 @@ public struct Vector3 {
 
 	public static Vector3 operator -(Vector3 a, Vector3 b) {
 		return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-	}
-
-	public override string ToString() {
-		return "(" + x.ToString("0.00") + ", " + y.ToString("0.00") + ", " + z.ToString("0.00") + ")";
 	}
 }
 
@@ -83,10 +75,6 @@ public struct Color {
 
 	public static Color gray {
 		get { return new Color(0.5f, 0.5f, 0.5f); }
-	}
-
-	public override string ToString() {
-		return "#" + ((int)(r * 255)).ToString("X2") + ((int)(g * 255)).ToString("X2") + ((int)(b * 255)).ToString("X2") + ((int)(a * 255)).ToString("X2");
 	}
 }
 
@@ -164,10 +152,6 @@ public static class Random {
 	/// </summary>
 	public static int Range(int min, int max) {
 		return min >= max ? min : generator.Next(min, max);
-	}
-
-	public static float Range(float min, float max) {
-		return min + (float)generator.NextDouble() * (max - min);
 	}
 }
 
