@@ -24,9 +24,7 @@ public class HUD : MonoBehaviour {
 	public bool countingdown;
 
 	void Start() {
-		if(!board.isPlaying) {
-			pauseIconButton.gameObject.SetActive(false);
-		}
+		pauseIconButton.gameObject.SetActive(false);
 		updateDisplay();
 	}
 

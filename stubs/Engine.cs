@@ -31,11 +31,8 @@ public class Object {
 	/// <summary>
 	/// Clones the original's GameObject with all its components, their fields copied.
 	/// </summary>
-	public static T Instantiate<T>(T original) where T : Object {
-		if(original is Component component) {
-			return (T)(Object)component.gameObject.clone().GetComponent(component.GetType());
-		}
-		return (T)(Object)((GameObject)(Object)original).clone();
+	public static T Instantiate<T>(T original) where T : Component {
+		return (T)original.gameObject.clone().GetComponent(original.GetType());
 	}
 
 	/// <summary>
@@ -51,7 +48,6 @@ public class Object {
 public class GameObject : Object {
 	public readonly Transform transform;
 	internal readonly List<Component> components = new List<Component>();
-	internal bool isPrefab;
 	private bool active = true;
 
 	public GameObject(string name = "GameObject") {
@@ -280,7 +276,6 @@ public static class EngineHost {
 	/// Takes an object out of the scene: a prefab that only Instantiate copies.
 	/// </summary>
 	public static void prefab(GameObject gameObject) {
-		gameObject.isPrefab = true;
 		objects.Remove(gameObject);
 	}
 
