@@ -13,7 +13,7 @@ public class Colors : Singleton<Colors> {
 		new int[] { 0xF9C4C4, 0xF28B8B, 0xE35454, 0xB82A2A, 0x751414 }
 	};
 
-	public const int topCode = 4;
+	private const int topCode = 4;
 
 	public int currentSet = 0;
 
