@@ -48,15 +48,22 @@ public class Game : IDisposable {
 	/// Runs the commands and returns what they printed.
 	/// </summary>
 	public string run(params string[] lines) {
-		int start = output.GetStringBuilder().Length;
+		int start = printed.Length;
 		foreach(string line in lines) {
 			player.run(line);
 		}
-		return output.ToString().Substring(start);
+		return printed.Substring(start);
 	}
 
+	/// <summary>
+	/// Read under the console's lock, as the scores are reported from another thread.
+	/// </summary>
 	public string printed {
-		get { return output.ToString(); }
+		get {
+			lock(Console.Out) {
+				return output.ToString();
+			}
+		}
 	}
 
 	/// <summary>
