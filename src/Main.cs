@@ -23,6 +23,8 @@ public class Main : MonoBehaviour {
 
 		sounds.playAmbience();
 
+		Singleton<GameCenter>.Instance.signIn();
+
 		if(User.isAmazon == false) {
 			Destroy(amazonGameCircleManager);
 		}

@@ -15,6 +15,7 @@ public class JobTests {
 			Assert.Contains("Facebook: app activated", printed);
 			Assert.Contains("Language: en", printed);
 			Assert.Contains("Sound: plays ambience (loop)", printed);
+			Assert.Contains("Google Play Games: sign-in succeeded", printed);
 			Assert.True(game.scene.amazonGameCircleManager == null);
 		}
 	}
@@ -134,7 +135,6 @@ public class JobTests {
 	[Fact]
 	public void gameOverShowsScoreAndBestAndSharesThenPlaysAgain() {
 		using(Game game = new Game().playing()) {
-			game.run("click leaderboards");
 			game.endGame();
 			Assert.Contains("Sound: gameOverHighscore", game.printed);
 			string printed = game.run("show");
@@ -155,7 +155,7 @@ public class JobTests {
 	public void highScoresAreKeptPerDifficultyAndColumnsShownAndReported() {
 		using(Game game = new Game()) {
 			PlayerPrefs.SetInt("User_columnsNumber", 3);
-			game.playing().run("click leaderboards");
+			game.playing();
 			game.endGame();
 			Assert.Equal(5, EncryptedPlayerPrefs.GetSecureInt("User_highscore_3"));
 			Assert.Equal(0, EncryptedPlayerPrefs.GetSecureInt("User_highscore"));
@@ -231,7 +231,10 @@ public class JobTests {
 	[Fact]
 	public void leaderboardsSignInAndShowTheBoardOfTheCurrentDifficultyAndColumns() {
 		using(Game game = new Game()) {
-			string printed = game.run("wait 0.1", "click leaderboards");
+			// A later start: the automatic sign-in was tried at the first one.
+			PlayerPrefsX.SetBool("GameCenter_OFF", true);
+			Assert.Contains(">>> GameCenter is OFF <<<", game.run("wait 0.1"));
+			string printed = game.run("click leaderboards");
 			Assert.Contains("Google Play Games: sign-in succeeded", printed);
 			Assert.Contains("Google Play Games: shows the leaderboard YOUR_LEADERBOARD_MEDIUM_4_ID", printed);
 			Assert.Contains("Google Play Games: shows the achievements", game.run("click settings", "click googlePlay"));
