@@ -23,6 +23,8 @@ public static class Program {
 		Console.WriteLine("Commands: " + Player.help);
 		Scene.build();
 		Player player = new Player { paced = true };
+		// The scene's Awake and Start run before the player can touch anything.
+		player.frame();
 		while(!EngineHost.quitRequested && !lines.IsCompleted) {
 			if(lines.TryTake(out string line)) {
 				Console.WriteLine("> " + line);
