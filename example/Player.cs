@@ -135,18 +135,25 @@ public class Player {
 
 	private void click(string name) {
 		Button button = onScreen<Button>().FirstOrDefault(b => b.name == name);
-		if(button == null) {
+		if(button != null) {
+			EngineHost.press(button);
+		} else if(GUILayout.laidOut.Contains("[button] " + name)) {
+			GUILayout.pressed = name;
+		} else {
 			Console.WriteLine("No button " + name + " on the screen");
 			return;
 		}
-		EngineHost.press(button);
 		frames(1);
 	}
 
 	/// <summary>
-	/// Every active Text on the screen, then the stack, top row first, as shade codes.
+	/// What OnGUI laid out in the last frame, every active Text on the screen, then the stack, top
+	/// row first, as shade codes.
 	/// </summary>
 	private void show() {
+		foreach(string item in GUILayout.laidOut) {
+			Console.WriteLine("  " + item);
+		}
 		foreach(Text text in onScreen<Text>()) {
 			if(!string.IsNullOrEmpty(text.text)) {
 				string owner = text.transform.parent != null && text.name == "label" ? text.transform.parent.name + " " : "";

@@ -32,6 +32,14 @@ public class Scene {
 		return scene;
 	}
 
+	/// <summary>
+	/// iTween's sample scene instead of the game's: a camera and one object with SampleInfo.
+	/// </summary>
+	public static void buildSample() {
+		new GameObject("Main Camera").AddComponent<Camera>();
+		new GameObject("SampleInfo").AddComponent<SampleInfo>();
+	}
+
 	private void create() {
 		new GameObject("Main Camera").AddComponent<Camera>();
 		canvas = new GameObject("Canvas").AddComponent<Canvas>();

@@ -1,7 +1,7 @@
 // Stand-in for Unity's device, input, storage and media classes (UnityEngine): the screen, the
 // orthographic camera, input that the host sets for each frame, PlayerPrefs kept in a file of the
 // data folder, Application, Debug, audio that prints what it plays, renderers without rendering,
-// GUILayout that draws nothing, and the Android bridge as far as sharing a text goes.
+// GUILayout that keeps what is laid out, and the Android bridge as far as sharing a text goes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -244,14 +244,24 @@ public class LineRenderer : Renderer {
 }
 
 /// <summary>
-/// Immediate-mode GUI that draws nothing; no button is ever pressed.
+/// Immediate-mode GUI that draws nothing: it keeps what OnGUI lays out in the frame, in order, and
+/// a button answers true once, in the frame after the host has pressed the one with that text.
 /// </summary>
 public static class GUILayout {
+	public static readonly List<string> laidOut = new List<string>();
+	public static string pressed;
+
 	public static void Label(string text) {
+		laidOut.Add("[label] " + text);
 	}
 
 	public static bool Button(string text) {
-		return false;
+		laidOut.Add("[button] " + text);
+		bool hit = text == pressed;
+		if(hit) {
+			pressed = null;
+		}
+		return hit;
 	}
 
 	public static void BeginHorizontal() {

@@ -320,11 +320,13 @@ public static class EngineHost {
 				}
 			}
 		}
+		GUILayout.laidOut.Clear();
 		foreach(MonoBehaviour behaviour in live) {
 			if(behaviour.started && running(behaviour)) {
 				call(behaviour, "OnGUI");
 			}
 		}
+		GUILayout.pressed = null;
 		Time.time += frameTime;
 		Time.frameCount++;
 		destroyPending();

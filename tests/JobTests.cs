@@ -289,10 +289,16 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void sampleInfoDrawsThroughTheEngine() {
+	public void sampleInfoLaysOutItsPanelAndItsButtonOpensTheSiteOnce() {
 		using(Game game = new Game()) {
-			new GameObject("Sample").AddComponent<SampleInfo>();
-			game.run("wait 0.1");
+			EngineHost.reset();
+			Scene.buildSample();
+			string printed = game.run("wait 0.1", "show");
+			Assert.Contains("[label] iTween can spin", printed);
+			Assert.Contains("[label] iTween works with C#", printed);
+			Assert.Contains("[button] http://itween.pixelplacement.com", printed);
+			printed = game.run("click http://itween.pixelplacement.com", "wait 0.1");
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(printed, "Device: opens http://itween.pixelplacement.com"));
 		}
 	}
 }
