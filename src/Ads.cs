@@ -139,6 +139,8 @@ public class Ads : MonoBehaviour {
     {
         if (!adsOff)
             HZInterstitialAd.ShowWithOptions(new HZShowOptions() { Tag = myTag });
+        else
+            runCallback();
     }
 
     public void
@@ -187,7 +189,8 @@ public class Ads : MonoBehaviour {
     public void
     pause()
     {
-        whenPaused = DateTime.Now - lastAdsTimestamp;
+        if (lastAdsTimestamp != DateTime.MinValue)
+            whenPaused = DateTime.Now - lastAdsTimestamp;
         Debug.Log("UOVO ### pause | whenPaused = " + whenPaused + ", lastAdsTimestamp = " + lastAdsTimestamp + ", DateTime.Now = " + DateTime.Now);
         // Stopping clears the timestamp, so until start runs again only a forced first ad can pass
         // shouldShow.
@@ -209,8 +212,7 @@ public class Ads : MonoBehaviour {
 
     /// <summary>
     /// Forcing lowers the wait to 60 s. For example, with interval 90 and 70 s since the last ad, a
-    /// forced call returns true and an unforced one false. When the result is true and the user
-    /// isn't premium, this also calls showFullscreen itself.
+    /// forced call returns true and an unforced one false. With ads off it is always false.
     /// </summary>
     public bool
     shouldShow(bool force)
@@ -230,10 +232,7 @@ public class Ads : MonoBehaviour {
         }
 
         Debug.Log("UOVO ### shouldShow | " + should + ", secondsDiff = " + secondsDiff + ", lastAdsTimestamp = " + lastAdsTimestamp + ", interval = " + Singleton<User>.Instance.adsInterval);
-        if (!User.premium && should)
-            showFullscreen();
-
-        return should;
+        return should && !adsOff;
     }
 
     public void
@@ -317,11 +316,14 @@ public class Ads : MonoBehaviour {
     public void onInterstitialFailedEvent()
     {
         Debug.Log("MY onInterstitialFailedEvent");
+        Invoke("runCallback", .3f);
     }
     
     public void onInterstitialShownEvent()
     {
         Debug.Log("MY onInterstitialShownEvent");
+        lastAdsTimestamp = DateTime.Now;
+        showedInterstitials++;
     }
 
     public void onInterstitialClickedEvent()

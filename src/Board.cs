@@ -108,13 +108,13 @@ public class Board : MonoBehaviour {
 		calculateParams();
 
 		if(highlight != null) {
-			Destroy(highlight);
+			Destroy(highlight.gameObject);
 			highlight = null;
 			highlight = Instantiate(highlightObject);
 			highlight.transform.SetParent(this.transform);
 		}
 		if(helper != null) {
-			Destroy(helper);
+			Destroy(helper.gameObject);
 			helper = null;
 			helper = Instantiate(view);
 			helper.transform.localScale = new Vector2(1f / Singleton<GameData>.Instance.columns, TopBarScale / 2);
@@ -403,7 +403,7 @@ public class Board : MonoBehaviour {
 						} else if(touch.phase == TouchPhase.Stationary) {
 							stationary = true;
 							TimeSpan span = DateTime.Now - startOfTouch;
-							int ms = Math.Abs(span.Milliseconds);
+							int ms = Math.Abs((int)span.TotalMilliseconds);
 							if(ms > 100) {
 								showHighlight(true, touchPoint.x);
 								try {

@@ -111,23 +111,23 @@ public class GameCenter : Singleton<GameCenter> {
     {
         Debug.Log(">>> AuthenticateCallback: " + success);
 
-        // This is set after every attempt, successful or not, so later signIn calls that aren't
-        // forced skip sign-in.
-        PlayerPrefsX.SetBool("GameCenter_OFF", true);
+        // This is set after a failed attempt, so later signIn calls that aren't forced skip
+        // sign-in, and cleared after a successful one.
+        PlayerPrefsX.SetBool("GameCenter_OFF", !success);
         PlayerPrefs.Save();
 
         // amazonSignedUp is set only here, and showLeaderboard keeps forcing sign-in on Amazon
         // until it is.
         if (success && User.isAmazon) amazonSignedUp = true;
 
-        // At most one pending screen is opened per callback, the leaderboard first. A pending
-        // achievements request stays set.
+        // At most one pending screen is opened per callback, the leaderboard first, and none after
+        // a failed sign-in. A pending achievements request stays set.
         if (shouldShowLeaderboard) {
             shouldShowLeaderboard = false;
-            showLeaderboard(true);
+            if (success) showLeaderboard(true);
         } else if (shouldShowAchievements) {
             shouldShowAchievements = false;
-            showAchievements();
+            if (success) showAchievements();
         }
     }
 

@@ -28,6 +28,7 @@ public class Rating : MonoBehaviour {
 			events = 0;
 			rated = false;
 			delay = string.Empty;
+			version = Application.version;
 			// Save the variables
 			save();
 		} else {
@@ -92,6 +93,7 @@ public class Rating : MonoBehaviour {
 	// Rate the app, don t ask again
 	public void rate() {
 		this.rated = true;
+		save();
 		// Check the market and redirect the correct site
 		if (User.isAmazon) {
 			Application.OpenURL("http://www.amazon.com/gp/mas/dl/android?p=com.galvera.blocks.shades");
@@ -104,6 +106,7 @@ public class Rating : MonoBehaviour {
 	// Turn off, ignore the rating
 	public void turnOff() {
 		rated = true;
+		save();
 	}
 	
 	// Ask again later

@@ -128,7 +128,7 @@ public class Settings : MonoBehaviour {
 		LineDrawer.material.color = Color.black;
 
 		if(User.isAmazon == true) {
-			Destroy(googlePlayBtn);
+			Destroy(googlePlayBtn.gameObject);
 			Destroy(googlePlayIcon);
 			Destroy(googlePlayLabel);
 		}else{

@@ -41,7 +41,7 @@ public abstract class SingletonMonoBehaviour<T> : MonoBehaviour
 			{
 				if (instance == null)
 				{
-					instance = Activator.CreateInstance(typeof(T));
+					instance = new GameObject(typeof(T).Name).AddComponent(typeof(T));
 				}
 				return (T)instance;
 			}

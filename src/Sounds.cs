@@ -90,10 +90,11 @@ public class Sounds : MonoBehaviour
 
 	public void playGuitars(bool loop)
 	{
-		// Only the first request schedules a loop, so repeated calls never stack timers; the first
-		// phrase comes 10 to 39 seconds later.
+		// Only the first request schedules a loop, and it cancels a call still pending from a loop
+		// that was stopped, so timers never stack; the first phrase comes 10 to 39 seconds later.
 		if (loop && !shouldLoopGuitars) {
 			shouldLoopGuitars = loop;
+			CancelInvoke ("loopGuitars");
 			int rand = UnityEngine.Random.Range (0, 30);
 			Invoke ("loopGuitars", rand + 10);
 		}

@@ -151,9 +151,9 @@ public class User : Singleton<User>
 		int toReport = (score > highscore) ? score : highscore;
 		setHighscore(toReport);
 		
+		updateAchievements();
 		if(score > highscore)
 			return true;
-		updateAchievements();
 		return false;
 	}
 	

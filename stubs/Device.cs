@@ -118,6 +118,11 @@ public static class Application {
 
 	public static int targetFrameRate;
 
+	/// <summary>
+	/// The app's version, as its build settings give it.
+	/// </summary>
+	public static string version = "1.0";
+
 	public static void OpenURL(string url) {
 		Debug.Log("Device: opens " + url);
 	}

@@ -74,7 +74,11 @@ public class GameObject : Object {
 	}
 
 	public T AddComponent<T>() where T : Component {
-		T component = (T)Activator.CreateInstance(typeof(T), true);
+		return (T)AddComponent(typeof(T));
+	}
+
+	public Component AddComponent(Type type) {
+		Component component = (Component)Activator.CreateInstance(type, true);
 		component.gameObject = this;
 		components.Add(component);
 		return component;
@@ -162,6 +166,10 @@ public class MonoBehaviour : Behaviour {
 
 	public void Invoke(string methodName, float time) {
 		EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, methodName = methodName, due = Time.time + time });
+	}
+
+	public void CancelInvoke(string methodName) {
+		EngineHost.invokes.RemoveAll(invocation => invocation.owner == this && invocation.methodName == methodName);
 	}
 
 	public void StartCoroutine(IEnumerator routine) {

@@ -34,6 +34,7 @@ public class Game : IDisposable {
 		EngineHost.reset();
 		Board.bottomSpacing = 0;
 		User.premium = false;
+		User.isAmazon = false;
 		Social.Active = null;
 		typeof(Facebook.Unity.FB).GetProperty("IsInitialized").SetValue(null, false);
 		Console.SetOut(output);

@@ -159,6 +159,7 @@ public class JobTests {
 			game.endGame();
 			Assert.Equal(5, EncryptedPlayerPrefs.GetSecureInt("User_highscore_3"));
 			Assert.Equal(0, EncryptedPlayerPrefs.GetSecureInt("User_highscore"));
+			Assert.True(PlayerPrefsX.GetBool("Achievement_played3Columns"));
 			Assert.Contains("[best] Your best: 5", game.run("show"));
 			Assert.True(game.eventually(() => game.printed.Contains("score 5 reported to YOUR_LEADERBOARD_MEDIUM_3_ID")));
 		}
@@ -170,6 +171,9 @@ public class JobTests {
 			PlayerPrefsX.SetBool("User_doneTutorial2", true);
 			string printed = game.run("wait 0.1", "click settings", "show");
 			Assert.Contains("[soundsCaption] Sounds", printed);
+			// Music off and on again: one guitar loop, whose phrases come 30 s or more apart.
+			game.run("click music", "click music", "wait 40");
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(game.printed, "Sound: guitar"));
 			game.run("click sounds");
 			Assert.True(Singleton<User>.Instance.soundsOff);
 			Assert.Contains("Sound: stops ambience", game.run("click music"));
@@ -201,15 +205,23 @@ public class JobTests {
 
 	[Fact]
 	public void theRatingPromptComesAfterFiveGameOversAndRateOpensTheStore() {
-		using(Game game = new Game().playing()) {
-			for(int i = 1; i < 5; i++) {
-				game.endGame();
-				Assert.DoesNotContain("[message] Enjoying", game.run("show"));
-				game.run("click playAgain", "click play", "wait 1");
-			}
+		Game game = new Game().playing();
+		for(int i = 1; i < 5; i++) {
 			game.endGame();
-			Assert.Contains("[message] Enjoying the game?", game.run("show"));
-			Assert.Contains("Device: opens http://play.google.com/store/apps/details?id=", game.run("click rate"));
+			Assert.DoesNotContain("[message] Enjoying", game.run("show"));
+			game.run("click playAgain", "click play", "wait 1");
+		}
+		game.endGame();
+		Assert.Contains("[message] Enjoying the game?", game.run("show"));
+		Assert.Contains("Device: opens http://play.google.com/store/apps/details?id=", game.run("click rate"));
+		EngineHost.quit();
+		game.keepData = true;
+		game.Dispose();
+		// The next start keeps the count and that the player rated.
+		using(Game second = new Game(dataPath: game.dataPath)) {
+			second.run("wait 0.1");
+			Assert.Equal(5, PlayerPrefs.GetInt("Rating_events"));
+			Assert.True(PlayerPrefsX.GetBool("Rating_rated"));
 		}
 	}
 
@@ -223,8 +235,15 @@ public class JobTests {
 			System.Threading.Thread.Sleep(1100);
 			game.data.score = 95;
 			game.land();
-			Assert.Contains("Heyzap: interstitial shown", game.run("wait 2"));
+			game.run("wait 2");
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(game.printed, "Heyzap: interstitial shown"));
 			Assert.True(game.scene.board.isPaused);
+			// The interval counts from that ad: a level-up at once after resuming shows none.
+			game.run("click play", "wait 4");
+			game.data.score = 195;
+			game.land();
+			Assert.DoesNotContain("Heyzap: interstitial shown", game.run("wait 2"));
+			Assert.False(game.scene.board.isPaused);
 		}
 	}
 
@@ -237,6 +256,8 @@ public class JobTests {
 			string printed = game.run("click leaderboards");
 			Assert.Contains("Google Play Games: sign-in succeeded", printed);
 			Assert.Contains("Google Play Games: shows the leaderboard YOUR_LEADERBOARD_MEDIUM_4_ID", printed);
+			// Signed in, the next start signs in by itself.
+			Assert.False(PlayerPrefsX.GetBool("GameCenter_OFF"));
 			Assert.Contains("Google Play Games: shows the achievements", game.run("click settings", "click googlePlay"));
 		}
 	}

@@ -136,9 +136,21 @@ public class RuleTests {
 	}
 
 	[Fact]
+	public void onAmazonTheSettingsHaveNoGooglePlayButton() {
+		using(Game game = new Game()) {
+			User.isAmazon = true;
+			GameObject button = game.scene.settings.googlePlayBtn.gameObject;
+			game.run("wait 0.1", "click settings");
+			Assert.True(button == null);
+		}
+	}
+
+	[Fact]
 	public void aPremiumPlayerSeesNoAds() {
 		using(Game game = new Game("0, 1")) {
 			User.premium = true;
+			// The interval the server gave before the purchase.
+			PlayerPrefs.SetInt("Ads_interval", 0);
 			game.playing();
 			System.Threading.Thread.Sleep(1100);
 			game.data.score = 95;
@@ -146,6 +158,7 @@ public class RuleTests {
 			game.run("wait 2");
 			Assert.DoesNotContain("Heyzap", game.printed);
 			Assert.False(game.scene.board.isPaused);
+			Assert.NotNull(game.data.currentBlock);
 		}
 	}
 
