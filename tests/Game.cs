@@ -13,7 +13,7 @@ using Xunit;
 public class Game : IDisposable {
 	public Scene scene;
 	public readonly string dataPath;
-	public bool keepData;
+	private bool keepData;
 	private readonly StringWriter output = new StringWriter();
 	private readonly TextWriter console = Console.Out;
 	private readonly Player player = new Player();
@@ -111,6 +111,16 @@ public class Game : IDisposable {
 			run("wait 0.02");
 		}
 		return condition();
+	}
+
+	/// <summary>
+	/// Quits as a device would and starts again on the same data folder.
+	/// </summary>
+	public Game restart() {
+		EngineHost.quit();
+		keepData = true;
+		Dispose();
+		return new Game(dataPath: dataPath);
 	}
 
 	public void Dispose() {

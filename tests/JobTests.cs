@@ -116,10 +116,7 @@ public class JobTests {
 		first.run("wait 0.5", "click pause");
 		string stack = string.Join("|", first.data.stack.stack.Select(c => string.Join(",", c.Select(b => b.data.code))));
 		int set = first.data.shadesSet;
-		EngineHost.quit();
-		first.keepData = true;
-		first.Dispose();
-		using(Game second = new Game(dataPath: first.dataPath)) {
+		using(Game second = first.restart()) {
 			second.run("wait 0.1");
 			Assert.True(second.data.resumedGame);
 			Assert.Equal(stack, string.Join("|", second.data.stack.stack.Select(c => string.Join(",", c.Select(b => b.data.code)))));
@@ -214,11 +211,8 @@ public class JobTests {
 		game.endGame();
 		Assert.Contains("[message] Enjoying the game?", game.run("show"));
 		Assert.Contains("Device: opens http://play.google.com/store/apps/details?id=", game.run("click rate"));
-		EngineHost.quit();
-		game.keepData = true;
-		game.Dispose();
 		// The next start keeps the count and that the player rated.
-		using(Game second = new Game(dataPath: game.dataPath)) {
+		using(Game second = game.restart()) {
 			second.run("wait 0.1");
 			Assert.Equal(5, PlayerPrefs.GetInt("Rating_events"));
 			Assert.True(PlayerPrefsX.GetBool("Rating_rated"));

@@ -92,10 +92,7 @@ public class RuleTests {
 		first.run("key escape", "key escape", "wait 4");
 		Assert.True(File.Exists(Path.Combine(first.dataPath, "savedGame.bin")));
 		first.endGame();
-		EngineHost.quit();
-		first.keepData = true;
-		first.Dispose();
-		using(Game second = new Game(dataPath: first.dataPath)) {
+		using(Game second = first.restart()) {
 			second.run("wait 0.1");
 			Assert.False(second.data.resumedGame);
 			Assert.True(second.data.stack.isEmpty());
