@@ -76,7 +76,7 @@ public class TutorialOverlay: MonoBehaviour
 
 			touchPoint.rectTransform.position = new Vector2(position.x, canvas.pixelRect.height * 0.7f);
 			// reset scale from previous disabled
-			((RectTransform)touchPoint.rectTransform).localScale = new Vector2(1.0f, 1.0f);
+			touchPoint.rectTransform.localScale = new Vector2(1.0f, 1.0f);
 
 			touchPoint.gameObject.SetActive(true);
 			touchPointAnimation1();
