@@ -73,12 +73,11 @@ public class Rating : MonoBehaviour {
 		int calcDays = daysUntilPrompt;
 		// If there is a delay on
 		if (delay != null && !delay.Equals(string.Empty)) {			
-			System.DateTime delayDate = System.DateTime.Now;
 			// The format must match the one written in remindLater; ParseExact throws if the
 			// stored text differs.
 			System.DateTime delayed = System.DateTime.ParseExact(delay, "yyyyMMddHHmmssffff", System.Globalization.CultureInfo.InvariantCulture);
 			// find the difference between them
-			calcDays = (delayDate - delayed).Days;
+			calcDays = (System.DateTime.Now - delayed).Days;
 			}
 		
 		if (!rated && events >= eventsUntilPrompt && calcDays >= daysUntilPrompt) {
