@@ -363,10 +363,10 @@ public class Board : MonoBehaviour {
 					// spacing removed so it maps onto stack rows.
 					float nextBlockBaseEdge = data.currentBlock.transform.position.y - bottomSpacing - Board.BlockSize.y / 2 - (speed);
 					int nextBlockBaseRow = Block.rowFromY(nextBlockBaseEdge);
-					Block lastMatch = data.stack.blockInColumnAndRow(data.currentBlock.data.column, nextBlockBaseRow);
+					Block blockBelow = data.stack.blockInColumnAndRow(data.currentBlock.data.column, nextBlockBaseRow);
 
 					// falling or stopping
-					if(nextBlockBaseEdge > -Board.ScreenHeight / 2 - Board.BlockSize.y / 2 && lastMatch == null) {
+					if(nextBlockBaseEdge > -Board.ScreenHeight / 2 - Board.BlockSize.y / 2 && blockBelow == null) {
 						data.currentBlock.transform.position = new Vector2(data.currentBlock.transform.position.x, data.currentBlock.transform.position.y - (speed));
 					} else {
 						// Count - 1 is the top occupied row, so adding 1 gives the first free row;
