@@ -30,27 +30,27 @@ public class GameOver : MonoBehaviour {
         // Half the canvas height in pixels; button heights below are measured against it.
         size = canvas.pixelRect.height / 2;
 
-		RectTransform rect = topPanel.GetComponent<RectTransform> (); 
-		rect.sizeDelta = new Vector2 (0, canvas.pixelRect.height*0.5f);
+		RectTransform topPanelRect = topPanel.GetComponent<RectTransform> (); 
+		topPanelRect.sizeDelta = new Vector2 (0, canvas.pixelRect.height*0.5f);
 
-        RectTransform rectTopS = topScorePanel.GetComponent<RectTransform>();
-        rectTopS.sizeDelta = new Vector2(0, canvas.pixelRect.height * 0.5f * 0.15f);
+        RectTransform topScorePanelRect = topScorePanel.GetComponent<RectTransform>();
+        topScorePanelRect.sizeDelta = new Vector2(0, canvas.pixelRect.height * 0.5f * 0.15f);
 		
-		RectTransform rectB = bottomPanel.GetComponent<RectTransform> (); 
-		rectB.sizeDelta = new Vector2 (0, canvas.pixelRect.height *0.5f);
+		RectTransform bottomPanelRect = bottomPanel.GetComponent<RectTransform> (); 
+		bottomPanelRect.sizeDelta = new Vector2 (0, canvas.pixelRect.height *0.5f);
 
-		RectTransform rectS = bottomScorePanel.GetComponent<RectTransform> (); 
-		rectS.sizeDelta = new Vector2 (0, canvas.pixelRect.height *0.5f* 0.15f);
+		RectTransform bottomScorePanelRect = bottomScorePanel.GetComponent<RectTransform> (); 
+		bottomScorePanelRect.sizeDelta = new Vector2 (0, canvas.pixelRect.height *0.5f* 0.15f);
 
         // Puts the share button 65% and play again 35% up the bottom half, moved down by half a
         // score strip, e.g. size 960 and strip 144: -408 and -696.
-        shareBtn.image.rectTransform.position = new Vector2(shareBtn.image.rectTransform.position.x, -size + (size * 0.65f) - rectS.sizeDelta.y / 2);
-        playAgainBtn.image.rectTransform.position = new Vector2(playAgainBtn.image.rectTransform.position.x, -size + (size * 0.35f) - rectS.sizeDelta.y / 2);
+        shareBtn.image.rectTransform.position = new Vector2(shareBtn.image.rectTransform.position.x, -size + (size * 0.65f) - bottomScorePanelRect.sizeDelta.y / 2);
+        playAgainBtn.image.rectTransform.position = new Vector2(playAgainBtn.image.rectTransform.position.x, -size + (size * 0.35f) - bottomScorePanelRect.sizeDelta.y / 2);
 
 		headline.fontSize = Mathf.RoundToInt (canvas.pixelRect.height * 0.08f);
 		// Score text fills half its strip height, e.g. strip 144 gives size 72.
-		score.fontSize = Mathf.RoundToInt (rectTopS.sizeDelta.y * 0.5f);
-        best.fontSize = Mathf.RoundToInt(rectS.sizeDelta.y * 0.5f);
+		score.fontSize = Mathf.RoundToInt (topScorePanelRect.sizeDelta.y * 0.5f);
+        best.fontSize = Mathf.RoundToInt(bottomScorePanelRect.sizeDelta.y * 0.5f);
 
         headline.text = LanguageManager.Instance.GetTextValue("GameOverButton");
         shareBtnLabel.text = LanguageManager.Instance.GetTextValue("GameOver_share");
