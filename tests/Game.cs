@@ -95,7 +95,7 @@ public class Game : IDisposable {
 	public void endGame() {
 		run("wait 1");
 		int column = data.currentBlock.data.column;
-		for(int row = data.stack.column(column).Count; row < 11; row++) {
+		for(int row = data.stack.column(column).Count; row < Board.rows; row++) {
 			scene.board.addBlock(row, column, 1 + row % 2);
 		}
 		land();
